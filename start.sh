@@ -18,7 +18,7 @@ echo $! >>"$R/pids"
 cat >"$R/nginx.conf" <<CONF
 daemon off;
 pid $R/nginx.pid;
-error_log $R/nginx.log;
+error_log stderr;
 events {}
 http {
     access_log off;
@@ -34,6 +34,6 @@ http {
     }
 }
 CONF
-nginx -p "$R" -c "$R/nginx.conf" &
+nginx -p "$R" -c "$R/nginx.conf" 2>"$R/nginx.log" &
 echo $! >>"$R/pids"
 echo "http://127.0.0.1:8080/validatebackoffice.aspx"
