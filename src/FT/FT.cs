@@ -14,6 +14,7 @@ namespace FT
         public static readonly string WEBADMIN_CONN_STRING = ConfigurationManager.ConnectionStrings["WebAdmin"].ConnectionString;
         public static readonly string SINGLEINTERFACE_ACTIVE_STATUS = ConfigurationManager.AppSettings["SingleInterfaceActiveStatus"];
         public static readonly bool EXCEPTION_STACKTRACE_STATUS = ConfigurationManager.AppSettings["ExceptionStackTraceStatus"] == "Y";
+        public static readonly string SSO_ENCRYPTION_KEY = ConfigurationManager.AppSettings["SSOEncryptionKey"];
     }
 
     public static class LogWriter

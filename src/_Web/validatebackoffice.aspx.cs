@@ -113,7 +113,7 @@ public partial class ValidateBackOffice : FT.BasePageUI
                                     Response.Redirect("ApplicationError.aspx", false);
                                     return;
                                 }
-                                sEncKeyAES = FT.GenericBL.GenericMethods.AESEncodeDecode(sEncKeyAES, 'D', "<STATIC_ENCRYPTION_KEY>");
+                                sEncKeyAES = FT.GenericBL.GenericMethods.AESEncodeDecode(sEncKeyAES, 'D', GenericConfigManager.SSO_ENCRYPTION_KEY);
                             }
                         }
                     }
