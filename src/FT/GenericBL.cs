@@ -15,10 +15,6 @@ namespace FT.GenericBL
         public string OCProfileDBConString { get; set; } = "";
         public int TemplateId { get; set; }
 
-        public UserInfo()
-        {
-        }
-
         public UserInfo(string sUCC, string sReserved, string sStatus)
         {
             DataSet ds = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true).ExecuteDataSet("stp_GetUserInfo", sUCC, sStatus);

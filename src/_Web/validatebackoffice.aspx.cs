@@ -17,7 +17,6 @@ public partial class ValidateBackOffice : FT.BasePageUI
         try
         {
             string strLink = "1";
-            string strUCC = "";
             string sUCC = null, sSesId = null, sEncode = null;
             string sUcc = "",sSesID = "";
             string sGroupID = "";
@@ -28,15 +27,13 @@ public partial class ValidateBackOffice : FT.BasePageUI
                 {
                     if (Request.QueryString["UserId"] != null)
                     {
-                        strUCC = Request.QueryString["UserId"];
-                        sUCC = strUCC.ToUpper();
+                        sUCC = Request.QueryString["UserId"].ToUpper();
                     }
                     if (Request.QueryString["SessionId"] != null)
                     {
                         sSesId = Request.QueryString["SessionId"];
                     }
-                    FT.GenericBL.UserInfo oUserInfo = new FT.GenericBL.UserInfo();
-                    oUserInfo = new FT.GenericBL.UserInfo(sUCC, string.Empty, GenericConfigManager.SINGLEINTERFACE_ACTIVE_STATUS);
+                    FT.GenericBL.UserInfo oUserInfo = new FT.GenericBL.UserInfo(sUCC, string.Empty, GenericConfigManager.SINGLEINTERFACE_ACTIVE_STATUS);
                     if (!string.IsNullOrEmpty(oUserInfo.OCProfileDBConString))
                     {
                         NetNetSL.WebGenericResponse oResponse = WEBBL.DataFetcher.CheckSession(sSesId, oUserInfo.TemplateId, false, FT.Constant.Constants.RequestProduct.BackOffice);
@@ -93,11 +90,10 @@ public partial class ValidateBackOffice : FT.BasePageUI
                         strLink = Request.QueryString["Link"];
                     }
                     string sEncKeyAES = "";
-                    DataSet Ds = new DataSet();
                     try
                     {
                         Database db = DatabaseFactory.CreateDatabase(GenericConfigManager.WEBADMIN_CONN_STRING, true);
-                        Ds = db.ExecuteDataSet("stp_GetSSOConfiguration", Convert.ToInt32(strLink));
+                        DataSet Ds = db.ExecuteDataSet("stp_GetSSOConfiguration", Convert.ToInt32(strLink));
                         if (Ds != null && Ds.Tables[0].Rows.Count > 0)
                         {
                             sUCC = Ds.Tables[0].Rows[0]["UID"].ToString();
