@@ -18,7 +18,7 @@ public partial class ValidateBackOffice : FT.BasePageUI
         {
             string strLink = "1";
             string sUCC = null, sSesId = null, sEncode = null;
-            string sUcc = "",sSesID = "";
+            string sUserId = "",sSessionId = "";
             string sGroupID = "";
             if (Request.QueryString.Count > 0)
             {
@@ -121,63 +121,63 @@ public partial class ValidateBackOffice : FT.BasePageUI
                     {
                         if (Request.QueryString[sUCC] != null)
                         {
-                            sUcc = FT.TradingBL.CommonMethods.DecodeToBase64(Request.QueryString[sUCC]);
+                            sUserId = FT.TradingBL.CommonMethods.DecodeToBase64(Request.QueryString[sUCC]);
                         }
                         if (Request.QueryString[sSesId] != null)
                         {
-                            sSesID = FT.TradingBL.CommonMethods.DecodeToBase64(Request.QueryString[sSesId]);
+                            sSessionId = FT.TradingBL.CommonMethods.DecodeToBase64(Request.QueryString[sSesId]);
                         }
                     }
                     else if (sEncode == "3")
                     {
                         if (Request.QueryString[sUCC] != null)
                         {
-                            sUcc = FT.GenericBL.GenericMethods.DecryptQueryString(Request.QueryString[sUCC]);
+                            sUserId = FT.GenericBL.GenericMethods.DecryptQueryString(Request.QueryString[sUCC]);
                         }
                         if (Request.QueryString[sSesId] != null)
                         {
-                            sSesID = FT.GenericBL.GenericMethods.DecryptQueryString(Request.QueryString[sSesId]);
+                            sSessionId = FT.GenericBL.GenericMethods.DecryptQueryString(Request.QueryString[sSesId]);
                         }
                     }
                     else if (sEncode == "5")
                     {
                         if (Request.QueryString[sUCC] != null)
                         {
-                            sUcc = FT.GenericBL.GenericMethods.DecodeToNextChar(Request.QueryString[sUCC]);
+                            sUserId = FT.GenericBL.GenericMethods.DecodeToNextChar(Request.QueryString[sUCC]);
                         }
                         if (Request.QueryString[sSesId] != null)
                         {
-                            sSesID = Request.QueryString[sSesId];
+                            sSessionId = Request.QueryString[sSesId];
                         }
                     }
                     else if (sEncode == "6")
                     {
                         if (Request.QueryString[sUCC] != null)
                         {
-                            sUcc = FT.GenericBL.GenericMethods.AESEncodeDecode(Request.QueryString[sUCC], 'D', sEncKeyAES);
+                            sUserId = FT.GenericBL.GenericMethods.AESEncodeDecode(Request.QueryString[sUCC], 'D', sEncKeyAES);
                         }
                         if (Request.QueryString[sSesId] != null)
                         {
-                            sSesID = FT.GenericBL.GenericMethods.AESEncodeDecode(Request.QueryString[sSesId], 'D', sEncKeyAES);
+                            sSessionId = FT.GenericBL.GenericMethods.AESEncodeDecode(Request.QueryString[sSesId], 'D', sEncKeyAES);
                         }
                     }
                     else
                     {
                         if (Request.QueryString[sUCC] != null)
                         {
-                            sUcc = Request.QueryString[sUCC];
+                            sUserId = Request.QueryString[sUCC];
                         }
                         if (Request.QueryString[sSesId] != null)
                         {
-                            sSesID = Request.QueryString[sSesId];
+                            sSessionId = Request.QueryString[sSesId];
                         }
                     }
                     if (Request.QueryString["GroupID"] != null)
                     {
                         sGroupID = Request.QueryString["GroupID"];
                     }
-                    iNetNetAUTH.ClsNetNetUtility ocls = new iNetNetAUTH.ClsNetNetUtility(FT.iNetNet.CommonMethods.SetUserInfo(sUcc).OCProfileDBConString.ToString());
-                    string sResponse = ocls.SessionValidate(sUcc.Trim(), sSesID.Trim(), sGroupID.Trim(), Request.QueryString["Mode"]);
+                    iNetNetAUTH.ClsNetNetUtility ocls = new iNetNetAUTH.ClsNetNetUtility(FT.iNetNet.CommonMethods.SetUserInfo(sUserId).OCProfileDBConString);
+                    string sResponse = ocls.SessionValidate(sUserId.Trim(), sSessionId.Trim(), sGroupID.Trim(), Request.QueryString["Mode"]);
 
                     FT.LogWriter.WriteLog("ValidateBackOffice.aspx", "Page_Load", "Response" + sResponse);
                     if (sEncode == "2")
